@@ -80,6 +80,7 @@ namespace MeshProcess
             get { return faciesValue; }
             set
             {
+                editor?.SetFaciesType(value);
                 if (faciesValue != value)
                 {
                     faciesValue = value;
@@ -139,13 +140,16 @@ namespace MeshProcess
         {
             // unitX and unitY stay 0 until Load runs. Until then, the scales written to shared
             // memory are 0.
-            IntPtr hdcScreen = base.CreateGraphics().GetHdc();
+            Graphics graphics = base.CreateGraphics();
+            IntPtr hdcScreen = graphics.GetHdc();
 
             // Index 4 is HORZSIZE, in millimetres, and index 8 is HORZRES, in pixels. Their ratio
             // is millimetres per pixel, for example 340/1920 ≈ 0.177. Index 6 and index 10 do the
-            // same for the vertical direction. The HDC obtained here is never released.
+            // same for the vertical direction.
             unitX = (double)GetDeviceCaps(hdcScreen, 4) / (double)GetDeviceCaps(hdcScreen, 8);
             unitY = (double)GetDeviceCaps(hdcScreen, 6) / (double)GetDeviceCaps(hdcScreen, 10);
+            graphics.ReleaseHdc(hdcScreen);
+            graphics.Dispose();
         }
 
         /// <summary>
@@ -1001,8 +1005,7 @@ namespace MeshProcess
             if (editor == null)
                 return new PointDataInterop[0];
             // The shared state only checks for null, so an empty PointLayerName is still passed
-            // on. The volume methods below check PointLayerName even though they query
-            // OtherLineLayerName.
+            // on. The volume methods below check OtherLineLayerName, the layer they query.
             if (PointLayerName == null)
                 return new PointDataInterop[0];
             return editor.GetPointList(PointLayerName);
@@ -1066,7 +1069,7 @@ namespace MeshProcess
         {
             if (editor == null)
                 return new LineVolumnData[0];
-            if (PointLayerName == null)
+            if (OtherLineLayerName == null)
                 return new LineVolumnData[0];
             return editor.GetStatisVolumn(OtherLineLayerName, volumeMode);
         }
@@ -1078,7 +1081,7 @@ namespace MeshProcess
         {
             if (editor == null)
                 return new LineVolumnData[0];
-            if (PointLayerName == null)
+            if (OtherLineLayerName == null)
                 return new LineVolumnData[0];
             return editor.GetContourStatisVolumn(OtherLineLayerName, FaultLayerName);
         }
