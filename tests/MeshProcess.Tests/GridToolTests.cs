@@ -106,9 +106,7 @@ namespace MeshProcess.Tests
                 editor.Wheel(120);
                 editor.Editor.SetViewPos(1, 2, 3);
                 editor.ZoomView();
-                double left = 0, top = 0, scale = 0;
-                editor.Editor.GetViewPos(ref left, ref top, ref scale);
-                Assert.Equal(new double[] { 1, 2, 3 }, new[] { left, top, scale });
+                Assert.Equal(new double[] { 1, 2, 3 }, host.ViewPos());
             }
         }
 

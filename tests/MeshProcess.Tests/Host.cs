@@ -80,6 +80,13 @@ CURVE 等值线\无标注 0 10 200 10
             return Editor.GetPointList()[point].Z;
         }
 
+        public double[] ViewPos()
+        {
+            double left = 0, top = 0, scale = 0;
+            Editor.Editor.GetViewPos(ref left, ref top, ref scale);
+            return new[] { left, top, scale };
+        }
+
         public void Dispose()
         {
             Form.Dispose();

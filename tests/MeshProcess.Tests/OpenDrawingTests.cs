@@ -85,9 +85,7 @@ namespace MeshProcess.Tests
                 editor.Editor.SetViewPos(30, 40, 2);
 
                 editor.ZoomView();
-                double left = 0, top = 0, scale = 0;
-                editor.Editor.GetViewPos(ref left, ref top, ref scale);
-                Assert.Equal(new double[] { 0, 200, 5 }, new[] { left, top, scale });
+                Assert.Equal(new double[] { 0, 200, 5 }, host.ViewPos());
             }
         }
     }
