@@ -249,7 +249,7 @@ void *Drawer_OpenFile(const char *fileName)
             for (int k = 0; k < d->nx * d->ny; k++)
                 d->z[k] = number(&p, 0);
         }
-        else if ((len == 5 && strncmp(t, "POINT", 5) == 0) || (len == 5 && strncmp(t, "CURVE", 5) == 0))
+        else if (len == 5 && (strncmp(t, "POINT", 5) == 0 || strncmp(t, "CURVE", 5) == 0))
         {
             int curve = t[0] == 'C', n = 0;
             char *name = next(&p, 1);

@@ -57,6 +57,22 @@ namespace MeshProcess.Tests
         }
 
         [Fact]
+        public void NodesNearAWellAreLeftAsTheyAre()
+        {
+            using (var host = new Host().Open())
+            {
+                HostedEditor editor = host.Editor;
+                editor.SetWellPointList(new[] { new PointDataInterop { X = 50, Y = 50, Z = 30 } }, 1);
+                editor.EditorParameter.OperatorRadius = 100;
+                editor.EditorParameter.WellRadius = 20;    // 4 units
+                editor.StartDragUp();
+                editor.Click(P1X, P1Y);
+                Assert.Equal(0, host.Z(Host.P1), 6);
+                Assert.True(editor.CanUndo());               // the nodes around it did rise
+            }
+        }
+
+        [Fact]
         public void DragToolsMoveTheGridAlongTheDrag()
         {
             using (var host = new Host().Open())
