@@ -43,9 +43,9 @@ namespace MeshProcess.Tests
                 var changes = new List<int>();
                 editor.StatusValueChanged += (s, value) => changes.Add(value);
                 editor.BrushGetColorState(true);
-                editor.Click(200, 800);
-                editor.Click(200, 800);
-                editor.Click(700, 800);
+                editor.ClickAt(200, 800);
+                editor.ClickAt(200, 800);
+                editor.ClickAt(700, 800);
                 Assert.Equal(new[] { 1, 2 }, changes);
                 Assert.Equal(2, editor.FaciesValueType);
                 Assert.False(editor.CanUndo());
@@ -63,28 +63,28 @@ namespace MeshProcess.Tests
                 editor.BrushSetCircleZ(true);
                 editor.FaciesValueType = 4;
                 editor.Down(200, 800);
-                editor.Move(200, 500);
+                editor.MoveTo(200, 500);
                 Assert.Contains(4, Facies(editor));
                 editor.Up(200, 500);
 
                 editor.KedEditorParameter.OperatorRadius = 150;
                 editor.BrushEraseCircle(true);
-                editor.Click(700, 800);
+                editor.ClickAt(700, 800);
                 Assert.Contains(0, Facies(editor));
 
                 editor.KedEditorParameter.OperatorRadius = 50;
                 editor.FeatherBrush(true);
                 editor.FaciesValueType = 5;
-                editor.Click(200, 300);
+                editor.ClickAt(200, 300);
                 Assert.Contains(5, Facies(editor));
 
                 editor.BrushSmoothCircle(true);
-                editor.Click(200, 300);
+                editor.ClickAt(200, 300);
                 Assert.DoesNotContain(5, Facies(editor));
 
                 editor.FaciesMagicWand(true);
                 editor.FaciesValueType = 6;
-                editor.Click(1000, 0);
+                editor.ClickAt(1000, 0);
                 Assert.Equal(new[] { 0, 1, 2, 4, 6 }, Facies(editor));
                 editor.FaciesMagicWand(false);
                 Assert.Equal(OperaCommandType_F.Unknown, editor.CommandStatusF);
@@ -116,9 +116,9 @@ namespace MeshProcess.Tests
 
                 editor.BrushSetCircleZ(true);
                 editor.FaciesValueType = 8;
-                editor.Click(200, 800);
+                editor.ClickAt(200, 800);
                 editor.FaciesValueType = 9;
-                editor.Click(700, 500);
+                editor.ClickAt(700, 500);
                 editor.FaciesPolygonLassoSmooth();
                 Assert.Equal(new[] { 1, 2, 3, 7, 9 }, Facies(editor));
                 editor.FaciesFullImageSmooth();

@@ -16,17 +16,17 @@ namespace MeshProcess.Tests
             {
                 HostedEditor editor = host.Editor;
                 editor.StartDragUp();
-                editor.Click(P1X, P1Y);
+                editor.ClickAt(P1X, P1Y);
                 Assert.Equal(2.75, host.Z(Host.P1), 6);   // Strength 50 %, w 1, one contour step of 5.5
                 Assert.Equal(1, host.VolumeChanges);
                 Assert.False(editor.IsSaved);
 
                 editor.StartDragDown();
-                editor.Click(P1X, P1Y);
+                editor.ClickAt(P1X, P1Y);
                 Assert.Equal(0, host.Z(Host.P1), 6);
 
                 editor.StartSmooth();
-                editor.Click(SpikeX, SpikeY);
+                editor.ClickAt(SpikeX, SpikeY);
                 Assert.True(editor.GetZMax() < 50);
 
                 editor.Undo();
@@ -46,9 +46,9 @@ namespace MeshProcess.Tests
                 HostedEditor editor = host.Editor;
                 editor.StartDragUp();
                 editor.Down(P1X - 50, P1Y);
-                editor.Move(P1X - 48, P1Y);               // 2 px: no step
+                editor.MoveTo(P1X - 48, P1Y);               // 2 px: no step
                 Assert.Equal(0, host.Z(Host.P1), 6);
-                editor.Move(P1X, P1Y);
+                editor.MoveTo(P1X, P1Y);
                 editor.Up(P1X, P1Y);
                 Assert.Equal(2.75, host.Z(Host.P1), 6);
                 editor.Undo();
@@ -66,7 +66,7 @@ namespace MeshProcess.Tests
                 editor.EditorParameter.OperatorRadius = 100;
                 editor.EditorParameter.WellRadius = 20;    // 4 units
                 editor.StartDragUp();
-                editor.Click(P1X, P1Y);
+                editor.ClickAt(P1X, P1Y);
                 Assert.Equal(0, host.Z(Host.P1), 6);
                 Assert.True(editor.CanUndo());               // the nodes around it did rise
             }
@@ -80,19 +80,19 @@ namespace MeshProcess.Tests
                 HostedEditor editor = host.Editor;
                 editor.StartDragAway();
                 editor.Down(P1X, P1Y + 50);
-                editor.Move(P1X, P1Y);                    // 10 units up: P1 goes half way to the value 10 below it
+                editor.MoveTo(P1X, P1Y);                    // 10 units up: P1 goes half way to the value 10 below it
                 editor.Up(P1X, P1Y);
                 Assert.Equal(-0.5, host.Z(Host.P1), 6);
 
                 editor.DragShape();
                 editor.Down(SpikeX, SpikeY);
-                editor.Move(SpikeX + 50, SpikeY);         // the spike is carried to P4
+                editor.MoveTo(SpikeX + 50, SpikeY);         // the spike is carried to P4
                 editor.Up(SpikeX + 50, SpikeY);
                 Assert.Equal(50, host.Z(Host.P4), 6);
 
                 editor.StartOptimizeMesh(50);
                 editor.Down(SpikeX - 20, SpikeY);
-                editor.Move(SpikeX, SpikeY);
+                editor.MoveTo(SpikeX, SpikeY);
                 editor.Up(SpikeX, SpikeY);
                 Assert.True(host.Z(Host.Spike) < 50);
                 Assert.Equal(OperaCommandType.OptimizeMesh, editor.CommandStatus);
@@ -110,12 +110,12 @@ namespace MeshProcess.Tests
             {
                 HostedEditor editor = host.Editor;
                 editor.CloneStampCircle();
-                editor.Click(SpikeX, SpikeY);
+                editor.ClickAt(SpikeX, SpikeY);
                 Assert.Equal(OperaCommandType.GridCloneStamp, editor.CommandStatus);
                 Assert.False(editor.CanUndo());
                 Assert.Equal(0, host.VolumeChanges);
 
-                editor.Click(P1X, P1Y);
+                editor.ClickAt(P1X, P1Y);
                 Assert.Equal(50, host.Z(Host.P1), 6);
                 Assert.True(editor.CanUndo());
 
@@ -134,7 +134,7 @@ namespace MeshProcess.Tests
                 HostedEditor editor = host.Editor;
                 double x = 0, y = 0;
                 editor.StartSmooth();
-                editor.Move(P1X, P1Y, MouseButtons.None);
+                editor.MoveTo(P1X, P1Y, MouseButtons.None);
                 editor.Editor.SetMousePos(0, 0);
                 editor.SetDrawCircle();
                 editor.Editor.GetMousePos(ref x, ref y);
@@ -196,7 +196,7 @@ namespace MeshProcess.Tests
             {
                 HostedEditor editor = host.Editor;
                 editor.StartDragUp();
-                editor.Click(P1X, P1Y);
+                editor.ClickAt(P1X, P1Y);
                 editor.EditorParameter.ZMax = 0;
                 Assert.False(editor.CanRedo());
 
@@ -242,18 +242,18 @@ namespace MeshProcess.Tests
             {
                 HostedEditor editor = host.Editor;
                 editor.StartDragUp();
-                editor.Move(P1X, P1Y, MouseButtons.None);
+                editor.MoveTo(P1X, P1Y, MouseButtons.None);
                 Message key = Message.Create(editor.Handle, 0x100, (IntPtr)Keys.Space, IntPtr.Zero);
                 Application.FilterMessage(ref key);
-                editor.Click(P1X, P1Y);
+                editor.ClickAt(P1X, P1Y);
                 editor.Down(P1X - 50, P1Y);
-                editor.Move(P1X, P1Y);
+                editor.MoveTo(P1X, P1Y);
                 Assert.Equal(0, host.Z(Host.P1), 6);
                 Assert.False(editor.CanUndo());
 
                 key.Msg = 0x101;
                 Application.FilterMessage(ref key);
-                editor.Click(P1X, P1Y);
+                editor.ClickAt(P1X, P1Y);
                 Assert.Equal(2.75, host.Z(Host.P1), 6);
             }
         }

@@ -16,9 +16,9 @@ namespace MeshProcess.Tests
     public class HostedEditor : UCMeshEditor
     {
         public void Down(int x, int y) { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
-        public void Move(int x, int y, MouseButtons button = MouseButtons.Left) { OnMouseMove(new MouseEventArgs(button, 0, x, y, 0)); }
+        public void MoveTo(int x, int y, MouseButtons button = MouseButtons.Left) { OnMouseMove(new MouseEventArgs(button, 0, x, y, 0)); }
         public void Up(int x, int y) { OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
-        public void Click(int x, int y) { Down(x, y); Up(x, y); }
+        public void ClickAt(int x, int y) { Down(x, y); Up(x, y); }
         public void Wheel(int delta) { OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 0, 0, delta)); }
     }
 

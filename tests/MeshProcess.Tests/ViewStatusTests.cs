@@ -51,7 +51,7 @@ namespace MeshProcess.Tests
                 MouseMoved moved = (x, y) => moves.Add(new[] { x, y });
                 editor.SetMouseMoveEvent(moved);
                 editor.StartDragUp();
-                editor.Move(100, 360, MouseButtons.None);   // (10 + 100 / 2, 20 - 360 / 2)
+                editor.MoveTo(100, 360, MouseButtons.None);   // (10 + 100 / 2, 20 - 360 / 2)
                 DrawerViewStatus mouse = Published(host, "DrawerMousePos");
                 Assert.Equal(1, mouse.OperationType);
                 Assert.Equal(handle, mouse.WinHandle);
