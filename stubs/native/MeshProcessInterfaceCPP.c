@@ -274,18 +274,25 @@ void *Drawer_OpenFile(const char *fileName)
 
 /* ---------------- the view ---------------- */
 
-void Editor_FreeAll(void)
+/* The mesh, its history and its fault layer. */
+static void freeMesh(void)
 {
     clearHistory();
     free(m.z);
     memset(&m, 0, sizeof m);
     free(faultLayer);
+    faultLayer = NULL;
+}
+
+void Editor_FreeAll(void)
+{
+    freeMesh();
     free(polygon);
     free(wells);
     free(colors);
     free(faciesList);
     free(imagePath);
-    faultLayer = imagePath = NULL;
+    imagePath = NULL;
     polygon = NULL;
     wells = NULL;
     colors = NULL;
@@ -407,38 +414,6 @@ void Editor_EnableDrawPolygon(int enable)
 
 /* ---------------- the mesh, its properties and its history ---------------- */
 
-int Editor_CreateMesh(Drawing *pXy, const char *contourLayer, const char *fault, const char *pointLayer,
-    const char *otherLineLayer, int type)
-{
-    clearHistory();
-    free(m.z);
-    memset(&m, 0, sizeof m);
-    free(faultLayer);
-    faultLayer = fault ? strdup(fault) : NULL;
-    drawing = pXy;
-    if (!pXy || !pXy->z || pXy->nx * pXy->ny == 0)
-        return 0;
-    m.nx = pXy->nx;
-    m.ny = pXy->ny;
-    m.x0 = pXy->x0;
-    m.y0 = pXy->y0;
-    m.dx = pXy->dx;
-    m.dy = pXy->dy;
-    m.z = pXy->z;
-    m.z = copyZ();
-    zMinP = zMaxP = m.z[0];
-    for (int k = 0; k < N(); k++)
-    {
-        zMinP = fmin(zMinP, m.z[k]);
-        zMaxP = fmax(zMaxP, m.z[k]);
-    }
-    isopStep = (zMaxP - zMinP) / 10;
-    markStep = 5;
-    minIsop = zMinP;
-    maxIsop = zMaxP;
-    return 1;
-}
-
 double Editor_GetZMin(void)
 {
     double v = N() ? m.z[0] : 0;
@@ -453,6 +428,31 @@ double Editor_GetZMax(void)
     for (int k = 0; k < N(); k++)
         v = fmax(v, m.z[k]);
     return v;
+}
+
+int Editor_CreateMesh(Drawing *pXy, const char *contourLayer, const char *fault, const char *pointLayer,
+    const char *otherLineLayer, int type)
+{
+    freeMesh();
+    faultLayer = fault ? strdup(fault) : NULL;
+    drawing = pXy;
+    if (!pXy || !pXy->z || pXy->nx * pXy->ny == 0)
+        return 0;
+    m.nx = pXy->nx;
+    m.ny = pXy->ny;
+    m.x0 = pXy->x0;
+    m.y0 = pXy->y0;
+    m.dx = pXy->dx;
+    m.dy = pXy->dy;
+    m.z = pXy->z;
+    m.z = copyZ();
+    zMinP = Editor_GetZMin();
+    zMaxP = Editor_GetZMax();
+    isopStep = (zMaxP - zMinP) / 10;
+    markStep = 5;
+    minIsop = zMinP;
+    maxIsop = zMaxP;
+    return 1;
 }
 
 void Editor_SetProperty(double step, int mark, double minI, double maxI, double zMin, double zMax)
