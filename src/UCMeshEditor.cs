@@ -459,13 +459,14 @@ namespace MeshProcess
                 return false;
 
             // IsSaved becomes true only when the push-back succeeds. On failure it keeps its
-            // previous value, so the method can still return true from an earlier save.
-            if (editor.PushbackData(controuLayer, destroyPositions, insertedPositions, layerName, layerNoName, EditorType))
+            // previous value, and the method returns false.
+            bool pushed = editor.PushbackData(controuLayer, destroyPositions, insertedPositions, layerName, layerNoName, EditorType);
+            if (pushed)
                 IsSaved = true;
 
             updateEditorParProperty();
 
-            return IsSaved;
+            return pushed;
         }
 
         private void UCMeshEditor_MouseDown(object sender, MouseEventArgs e)
@@ -1272,8 +1273,17 @@ namespace MeshProcess
             {
                 timerMain.Stop();
                 timerMain.Enabled = false;
+                timerMain.Dispose();
             }
             clearViewStatus();
+            // The accessors and maps are disposed after clearViewStatus, so that the named shared
+            // sections close with the control. Set to null, a second Dispose skips clearViewStatus.
+            accessorMousePos?.Dispose();
+            mmfMousePos?.Dispose();
+            accessorViewStatus?.Dispose();
+            mmfViewStatus?.Dispose();
+            accessorMousePos = accessorViewStatus = null;
+            mmfMousePos = mmfViewStatus = null;
             editor?.FreeAll();
             // Setting editor to null makes the wrappers that use ?. do nothing after disposal.
             // Wrappers that have no null check still throw.

@@ -58,11 +58,16 @@ namespace MeshProcess.Tests
                 Assert.Equal(new double[] { 60, -160 }, new[] { mouse.MouseX, mouse.MouseY });
                 Assert.Equal(new[] { new double[] { 60, -160 } }, moves);
 
-                host.Form.Dispose();
-                view = Published(host, "DrawerViewStatus");
-                mouse = Published(host, "DrawerMousePos");
-                Assert.Equal(new[] { -1, -1 }, new[] { view.OperationType, mouse.OperationType });
-                Assert.Equal(new[] { IntPtr.Zero, IntPtr.Zero }, new[] { view.WinHandle, mouse.WinHandle });
+                // The drawing program holds the maps open, and reads the last records after the editor closes them.
+                using (MemoryMappedFile.OpenExisting("DrawerViewStatus"))
+                using (MemoryMappedFile.OpenExisting("DrawerMousePos"))
+                {
+                    host.Form.Dispose();
+                    view = Published(host, "DrawerViewStatus");
+                    mouse = Published(host, "DrawerMousePos");
+                    Assert.Equal(new[] { -1, -1 }, new[] { view.OperationType, mouse.OperationType });
+                    Assert.Equal(new[] { IntPtr.Zero, IntPtr.Zero }, new[] { view.WinHandle, mouse.WinHandle });
+                }
                 Assert.Equal(-1, editor.GetDecimalNumber());
                 Assert.False(editor.CanUndo());
                 Assert.Empty(editor.GetPointList());
