@@ -143,11 +143,11 @@ namespace MeshProcess
             Graphics graphics = base.CreateGraphics();
             IntPtr hdcScreen = graphics.GetHdc();
 
-            // Index 4 is HORZSIZE, in millimetres, and index 8 is HORZRES, in pixels. Their ratio
-            // is millimetres per pixel, for example 340/1920 ≈ 0.177. Index 6 and index 10 do the
-            // same for the vertical direction.
-            unitX = (double)GetDeviceCaps(hdcScreen, 4) / (double)GetDeviceCaps(hdcScreen, 8);
-            unitY = (double)GetDeviceCaps(hdcScreen, 6) / (double)GetDeviceCaps(hdcScreen, 10);
+            // HORZSIZE is in millimetres and HORZRES in pixels. Their ratio is millimetres per
+            // pixel, for example 340/1920 ≈ 0.177. VERTSIZE and VERTRES do the same for the
+            // vertical direction.
+            unitX = (double)GetDeviceCaps(hdcScreen, HORZSIZE) / GetDeviceCaps(hdcScreen, HORZRES);
+            unitY = (double)GetDeviceCaps(hdcScreen, VERTSIZE) / GetDeviceCaps(hdcScreen, VERTRES);
             graphics.ReleaseHdc(hdcScreen);
             graphics.Dispose();
         }
