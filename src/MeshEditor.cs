@@ -341,13 +341,13 @@ namespace MeshProcess
             // side handed back a buffer, even if the call throws first.
             IntPtr destroyArray = IntPtr.Zero;
             int destroyLength = 0;
-            IntPtr insertdArray = IntPtr.Zero;
-            int insertdLength = 0;
+            IntPtr insertedArray = IntPtr.Zero;
+            int insertedLength = 0;
             try
             {
                 // Both buffers are allocated by the native library. Their lengths come back
                 // through the ref ints, counted in Int64 elements rather than bytes.
-                bool ret = Editor_PushbackData(this.Xy, contourLayer, out destroyArray, ref destroyLength, out insertdArray, ref insertdLength, layerName, layerNoName, type);
+                bool ret = Editor_PushbackData(this.Xy, contourLayer, out destroyArray, ref destroyLength, out insertedArray, ref insertedLength, layerName, layerNoName, type);
                 // The native data is copied into managed arrays before the finally block releases
                 // it. The managed lists must never hold on to the raw pointers.
                 Int64[] destroyed = new Int64[destroyLength];
@@ -355,8 +355,8 @@ namespace MeshProcess
                 // of 3 reads 24 bytes starting at destroyArray.
                 Marshal.Copy(destroyArray, destroyed, 0, destroyLength);
                 destroyPositions.AddRange(destroyed);
-                Int64[] inserted = new Int64[insertdLength];
-                Marshal.Copy(insertdArray, inserted, 0, insertdLength);
+                Int64[] inserted = new Int64[insertedLength];
+                Marshal.Copy(insertedArray, inserted, 0, insertedLength);
                 insertedPositions.AddRange(inserted);
                 return ret;
             }
@@ -369,9 +369,9 @@ namespace MeshProcess
                 {
                     Editor_DeleteArray(destroyArray);
                 }
-                if (insertdArray != IntPtr.Zero)
+                if (insertedArray != IntPtr.Zero)
                 {
-                    Editor_DeleteArray(insertdArray);
+                    Editor_DeleteArray(insertedArray);
                 }
             }
         }
