@@ -114,7 +114,7 @@ namespace MeshProcess
         );
 
         [DllImport("User32.dll", EntryPoint = "GetSystemMetrics")]
-        public static extern int GetSystemMetrics(int hWnd);
+        public static extern int GetSystemMetrics(int nIndex);
 
         public MeshEditor Editor
         {
@@ -453,14 +453,14 @@ namespace MeshProcess
         /// <summary>
         /// 网格数据回传给编辑器
         /// </summary>
-        public bool PushbackData(string controuLayer, List<Int64> destroyPositions, List<Int64> insertedPositions, string layerName, string layerNoName)
+        public bool PushbackData(string contourLayer, List<Int64> destroyPositions, List<Int64> insertedPositions, string layerName, string layerNoName)
         {
             if (editor == null)
                 return false;
 
             // IsSaved becomes true only when the push-back succeeds. On failure it keeps its
             // previous value, and the method returns false.
-            bool pushed = editor.PushbackData(controuLayer, destroyPositions, insertedPositions, layerName, layerNoName, EditorType);
+            bool pushed = editor.PushbackData(contourLayer, destroyPositions, insertedPositions, layerName, layerNoName, EditorType);
             if (pushed)
                 IsSaved = true;
 
