@@ -304,7 +304,7 @@ namespace MeshProcess
             // The first tick always writes when Scale is not 0, because ViewScaleLast starts at 0.
             // After that it writes only when position or scale has changed, so other processes see
             // updates at most once every 25 ms.
-            if (XMin != ViewXLast || YMin != ViewYLast || !(Scale==ViewScaleLast))
+            if (XMin != ViewXLast || YMin != ViewYLast || Scale != ViewScaleLast)
             {
 
                 // Scale is the editor's view scale; one divided by it, times the
@@ -383,18 +383,13 @@ namespace MeshProcess
 
             if (accessorViewStatus != null)
             {
-                double XMin = 0;
-                double YMin = 0;
-                double ScaleX = 0;
-                double ScaleY = 0;
-
                 var vs = new DrawerViewStatus
                 {
                     WinHandle = IntPtr.Zero,
-                    CoordinateXMin = XMin,
-                    CoordinateYMax = YMin,
-                    ScaleX = ScaleX,
-                    ScaleY = ScaleY,
+                    CoordinateXMin = 0,
+                    CoordinateYMax = 0,
+                    ScaleX = 0,
+                    ScaleY = 0,
                     OperationType = -1//视图状态
                 };
                 accessorViewStatus?.Write(0, ref vs);
@@ -425,8 +420,7 @@ namespace MeshProcess
 
         public bool OpenFile() 
         {
-            string FileName = "C:\\temp\\k2.kev";
-            return OpenFile(FileName);
+            return OpenFile("C:\\temp\\k2.kev");
         }
         public bool OpenFile(string fileName)
         {
@@ -541,17 +535,17 @@ namespace MeshProcess
                         // Strength is treated as a percentage here. Strength 50 becomes a factor
                         // of 0.5. Smooth uses 0.05 instead, so the same Strength 50 gives 2.5.
                         editor?.StrechUp(e.X, e.Y, (float)EditorParameter.OperatorRadius,
-                            ((float)EditorParameter.Strength * 0.01f), (int)EditorParameter.ComputeType, (float)EditorParameter.WellRadius);
+                            EditorParameter.Strength * 0.01f, EditorParameter.ComputeType, (float)EditorParameter.WellRadius);
                     }
                     else if (CommandStatus == OperaCommandType.GridDataDown)
                     {
                         editor?.StrechDown(e.X, e.Y, (float)EditorParameter.OperatorRadius,
-                            ((float)EditorParameter.Strength * 0.01f), (int)EditorParameter.ComputeType, (float)EditorParameter.WellRadius);
+                            EditorParameter.Strength * 0.01f, EditorParameter.ComputeType, (float)EditorParameter.WellRadius);
                     }
                     else if (CommandStatus == OperaCommandType.GridDataSmooth)
                     {
-                        editor?.Smooth(e.X, e.Y, (float)EditorParameter.OperatorRadius, ((float)EditorParameter.Strength * 0.05f), 
-                            (int)EditorParameter.ComputeType, (float)EditorParameter.WellRadius);
+                        editor?.Smooth(e.X, e.Y, (float)EditorParameter.OperatorRadius, EditorParameter.Strength * 0.05f, 
+                            EditorParameter.ComputeType, (float)EditorParameter.WellRadius);
                     }
                     else if (CommandStatus == OperaCommandType.GridCloneStampCircle)
                     {
@@ -667,12 +661,12 @@ namespace MeshProcess
                     if (CommandStatus == OperaCommandType.GridDataUp)
                     {
                         editor?.StrechUp(e.X, e.Y, (float)EditorParameter.OperatorRadius,
-                            ((float)EditorParameter.Strength * 0.01f), (int)EditorParameter.ComputeType, (float)EditorParameter.WellRadius);
+                            EditorParameter.Strength * 0.01f, EditorParameter.ComputeType, (float)EditorParameter.WellRadius);
                     }
                     else if (CommandStatus == OperaCommandType.GridDataDown)
                     {
                         editor?.StrechDown(e.X, e.Y, (float)EditorParameter.OperatorRadius,
-                            ((float)EditorParameter.Strength * 0.01f), (int)EditorParameter.ComputeType, (float)EditorParameter.WellRadius);
+                            EditorParameter.Strength * 0.01f, EditorParameter.ComputeType, (float)EditorParameter.WellRadius);
                     }
                     else if (CommandStatus == OperaCommandType.GridDataScribble)
                     {
@@ -680,19 +674,19 @@ namespace MeshProcess
                         // point, so each call covers one movement segment. The other tools act
                         // only at the current point.
                         editor?.DragAway(mousePtLast.X, mousePtLast.Y, ptCurrent.X, ptCurrent.Y,
-                            (float)EditorParameter.OperatorRadius, ((float)EditorParameter.Strength * 0.01f), (int)EditorParameter.ComputeType, (float)EditorParameter.WellRadius);
+                            (float)EditorParameter.OperatorRadius, EditorParameter.Strength * 0.01f, EditorParameter.ComputeType, (float)EditorParameter.WellRadius);
                     }
                     else if (CommandStatus == OperaCommandType.GridDataSmooth)
                     {
                         editor?.Smooth(e.X, e.Y, (float)EditorParameter.OperatorRadius,
-                            ((float)EditorParameter.Strength * 0.05f), (int)EditorParameter.ComputeType, (float)EditorParameter.WellRadius);
+                            EditorParameter.Strength * 0.05f, EditorParameter.ComputeType, (float)EditorParameter.WellRadius);
                     }
                     else if (CommandStatus == OperaCommandType.OptimizeMesh)
                     {
                         // OptimizeMesh uses its own radius, set in StartOptimizeMesh, rather than
                         // OperatorRadius.
                         editor?.OptimizeMesh(mousePtLast.X, mousePtLast.Y, ptCurrent.X, ptCurrent.Y,
-                            OptimizeMeshRadius, ((float)EditorParameter.Strength * 0.05f));
+                            OptimizeMeshRadius, EditorParameter.Strength * 0.05f);
                     }
                     else if (CommandStatus == OperaCommandType.GridDragShape)
                     {
@@ -700,7 +694,7 @@ namespace MeshProcess
                         // Each call passes the total displacement since MouseDown.
                         mouseUpPt = new Point(e.X, e.Y);
                         editor?.DragShape(mouseDownPt.X, mouseDownPt.Y, mouseUpPt.X, mouseUpPt.Y, (float)EditorParameter.OperatorRadius,
-                            ((float)EditorParameter.Strength * 1.000f));
+                            EditorParameter.Strength * 1.000f);
                     }
 
                     if (UpdateVolumeChanged != null)
